@@ -15,6 +15,7 @@ public class Netcode_NetworkManager : NetworkManager {
     {
         base.OnServerAddPlayer(conn, playerControllerId);
         totalPlayers += 1;
+        Netcode_GameManagerMessenger.GetInstance().CmdSetTotalPlayers(totalPlayers);
     }
 
     public void StartHostUI()

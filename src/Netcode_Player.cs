@@ -205,6 +205,7 @@ public class Netcode_Player : NetworkBehaviour
             Camera.main.transform.parent = null;
 
             CmdDestroyNetPlayer();
+            Netcode_GameManager.GetInstance().OnePlayerDied();
 
             Transform go = Camera.main.transform.Find("GameOverPlane");
 

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class CharacterBase : MonoBehaviour
+{
+	[System.Serializable]
+	public class CharacterData
+	{
+	}
+}
