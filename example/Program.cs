@@ -81,13 +81,13 @@ public static class Example
 		var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		var axes = words.Where(w => float.TryParse(w, out _)).Select(float.Parse).Concat(new float[2]).ToArray();
 		var times = words.Where(w => w[0] == '*').Select(w => int.Parse(w[1..])).FirstOrDefault(1);
+		Input.axes["Horizontal"] = axes[0];
+		Input.axes["Vertical"] = axes[1];
+		Input.buttonsDown = words.Intersect(new[] { "Fire1", "Fire2" }).ToHashSet();
 		for (int i = 0; i < times; i++)
 		{
 			if (words.Contains("join"))
 				manager.OnServerAddPlayer(new NetworkConnection(), 0);
-			Input.axes["Horizontal"] = axes[0];
-			Input.axes["Vertical"] = axes[1];
-			Input.buttonsDown = words.Intersect(new[] { "Fire1", "Fire2" }).ToHashSet();
 			Engine.RunFrame();
 			Console.WriteLine(Screen($"frame {++frame}"));
 		}

@@ -299,7 +299,7 @@ public static class Engine
 
 	public static void Prefab(GameObject prefab) => scene.RemoveAll(prefab.tree.Contains);
 
-	internal static List<MonoBehaviour> Behaviours() => Object.FindObjectsOfType<MonoBehaviour>().ToList();
+	internal static MonoBehaviour[] Behaviours() => Object.FindObjectsOfType<MonoBehaviour>();
 
 	public static void RunFrame()
 	{
@@ -327,7 +327,10 @@ public static class Engine
 			for (int j = i + 1; j < colliders.Count; j++)
 			{
 				Collider a = colliders[i], b = colliders[j];
-				if (Vector3.Distance(a.transform.position, b.transform.position) >= a.radius + b.radius || !now.Add((a, b)) || touching.Contains((a, b)) || !a || !b)
+				if (!a || !b || Vector3.Distance(a.transform.position, b.transform.position) >= a.radius + b.radius)
+					continue;
+				now.Add((a, b));
+				if (touching.Contains((a, b)))
 					continue;
 				if (a.isTrigger || b.isTrigger)
 				{
@@ -343,6 +346,5 @@ public static class Engine
 		touching = now;
 	}
 
-	static List<T> Server<T>() where T : Component =>
-		scene.Where(g => !g.remote && g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+	static IEnumerable<T> Server<T>() where T : Component => Object.FindObjectsOfType<T>().Where(c => !c.gameObject.remote);
 }
