@@ -43,9 +43,7 @@ public static class Example
 		netPlayer.cameraPosition = Child("CameraPosition", player.transform, new Vector3(0, 0.5f, 0)).transform;
 		netPlayer.vomitPositionMelee = Child("VomitMelee", netPlayer.cameraPosition, new Vector3(0, 0, 1.5f)).transform;
 		netPlayer.vomitPositionRange = Child("VomitRange", netPlayer.cameraPosition, new Vector3(0, 0, 2)).transform;
-		netPlayer.weaponPosition = Child("Weapon", player.transform, new Vector3(0.5f, 0, 0.5f)).transform;
 		netPlayer.playerMeshGo = Child("Mesh", player.transform, Vector3.zero);
-		netPlayer.playerMesh = netPlayer.playerMeshGo.AddComponent<MeshRenderer>();
 		var health = player.AddComponent<Netcode_Health>();
 		health.healtPoints = 100;
 		health.netPlayer = netPlayer;

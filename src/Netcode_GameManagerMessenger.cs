@@ -10,7 +10,7 @@ public class Netcode_GameManagerMessenger : NetworkBehaviour
 	[SyncVar]
 	public Netcode_GameManager.GameStates gamestate;
 
-	[SyncVar]
+	[SyncVar(hook = "OnTotalPlayers")]
 	public int totalPlayers;
 	public Text totalPlayersText;
 
@@ -26,6 +26,12 @@ public class Netcode_GameManagerMessenger : NetworkBehaviour
 
 	[Command]
 	public void CmdSetTotalPlayers(int players)
+	{
+		totalPlayers = players;
+		totalPlayersText.text = totalPlayers.ToString();
+	}
+
+	void OnTotalPlayers(int players)
 	{
 		totalPlayers = players;
 		totalPlayersText.text = totalPlayers.ToString();

@@ -70,9 +70,9 @@ public class Netcode_NPC : NetworkBehaviour
                     float packetDelta = timeStamp1 - timeStamp2;
                     if (packetDelta > 0)
                     {
-                        float t = 0.8f * (timeDelta / packetDelta);
+                        float t = timeDelta > packetDelta ? 0 : 0.8f * (timeDelta / packetDelta);
                         Vector3 newPos = (lastPos1 - lastPos2) * t;
-                        float newRot = (lastRot1 - lastRot2) * t;
+                        float newRot = Mathf.DeltaAngle(lastRot2, lastRot1) * t;
 
                         rotation.y = lastRot1 + newRot;
                         transform.rotation = Quaternion.Euler(rotation);

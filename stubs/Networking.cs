@@ -10,7 +10,10 @@ public class CommandAttribute : System.Attribute { }
 
 public class ClientRpcAttribute : System.Attribute { }
 
-public class SyncVarAttribute : System.Attribute { }
+public class SyncVarAttribute : System.Attribute
+{
+	public string hook;
+}
 
 public class NetworkSettingsAttribute : System.Attribute
 {
@@ -115,8 +118,13 @@ public static class NetworkServer
 	static void Sync(NetworkBehaviour copy)
 	{
 		foreach (var f in copy.GetType().GetFields(Object.members))
-			if (f.IsDefined(typeof(SyncVarAttribute)))
-				f.SetValue(copy, f.GetValue(copy.server));
+			if (f.GetCustomAttribute<SyncVarAttribute>() is { } sync)
+			{
+				var value = f.GetValue(copy.server);
+				if (sync.hook != null && !value.Equals(f.GetValue(copy)))
+					copy.Send(sync.hook, value);
+				f.SetValue(copy, value);
+			}
 		copy.sent = Time.realtimeSinceStartup;
 	}
 }

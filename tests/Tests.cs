@@ -31,6 +31,12 @@ public class Tests
 		Assert.Equal("2", Example.text.text);
 		var joined = All<Netcode_Player>(true)[1];
 		Assert.False(joined.GetComponent<CharacterTransmitter>().enabled || joined.GetComponent<CharacterHitman>().enabled);
+		var messenger = new GameObject("Messenger").AddComponent<Netcode_GameManagerMessenger>();
+		messenger.totalPlayersText = messenger.gameObject.AddComponent<UnityEngine.UI.Text>();
+		NetworkServer.Spawn(messenger.gameObject);
+		messenger.CmdSetTotalPlayers(3);
+		Example.Play("*6");
+		Assert.Equal("3", All<Netcode_GameManagerMessenger>(false)[0].totalPlayersText.text);
 	}
 
 	[Fact]
@@ -65,6 +71,9 @@ public class Tests
 		var before = copy.position;
 		Example.Play("");
 		Assert.Equal(predict, copy.position != before);
+		All<Netcode_NPC>(true)[0].GetComponent<NPC_Brain>().enabled = false;
+		Example.Play("*9");
+		Near(All<Netcode_NPC>(true)[0].transform.position, copy.position);
 	}
 
 	[Fact]
