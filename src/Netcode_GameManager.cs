@@ -45,7 +45,7 @@ public class Netcode_GameManager : NetworkBehaviour
         spawnOffset = Vector3.zero;
         for (i = 0;i < 30;i++)
         {
-            spanedNPC = Instantiate(NPC, spawnOffset, Quaternion.Euler(Vector3.zero)) as GameObject;
+            spanedNPC = Instantiate(NPC, spawnOffset, Quaternion.Euler(Vector3.zero));
             NetworkServer.Spawn(spanedNPC);
             spawnOffset.z += 1;
         }
