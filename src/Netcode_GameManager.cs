@@ -23,7 +23,7 @@ public class Netcode_GameManager : NetworkBehaviour
 	public GameObject NPC;
 	Vector3 spawnOffset;
 	int i;
-	GameObject spanedNPC;
+	GameObject spawnedNPC;
 
 	//ui
 	Netcode_GameManagerMessenger gameManagerMessenger;
@@ -45,8 +45,8 @@ public class Netcode_GameManager : NetworkBehaviour
         spawnOffset = Vector3.zero;
         for (i = 0;i < 30;i++)
         {
-            spanedNPC = Instantiate(NPC, spawnOffset, Quaternion.Euler(Vector3.zero));
-            NetworkServer.Spawn(spanedNPC);
+            spawnedNPC = Instantiate(NPC, spawnOffset, Quaternion.Euler(Vector3.zero));
+            NetworkServer.Spawn(spawnedNPC);
             spawnOffset.z += 1;
         }
     }
